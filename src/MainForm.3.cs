@@ -262,7 +262,7 @@ namespace HIDSP15
         /// is whichever DialogResult the clicked button carries: OK for the first button and Cancel
         /// for the second. When OKCancel is false, only the first button is added.
         /// </summary>
-        public static DialogResult UserResetBoxFail(string title, string promptText, string OKText, string CancelText, bool OKCancel, int Langindex)
+        public DialogResult UserResetBoxFail(string title, string promptText, string OKText, string CancelText, bool OKCancel, int Langindex)
         {
             Form form = new Form();
             Label label = new Label();
@@ -492,7 +492,7 @@ namespace HIDSP15
         /// OKCancel selects which pair of pictures is used here, not whether buttons appear.
         /// GenericType then picks one of the pair. The picture is stretched into a 40 x 40 box.
         /// </summary>
-        public static DialogResult UserProcessBoxOK(string title, string promptText, string OKText, string CancelText, bool OKCancel, int Langindex, bool GenericType)
+        public DialogResult UserProcessBoxOK(string title, string promptText, string OKText, string CancelText, bool OKCancel, int Langindex, bool GenericType)
         {
             Form form = new Form();
             Label label = new Label();
@@ -589,7 +589,7 @@ namespace HIDSP15
         /// This has the same layout as the warning box but uses the "done" icon. When OKCancel is
         /// false, only the first button is present.
         /// </summary>
-        public static DialogResult UserResetBoxOK(string title, string promptText, string OKText, string CancelText, bool OKCancel, int Langindex)
+        public DialogResult UserResetBoxOK(string title, string promptText, string OKText, string CancelText, bool OKCancel, int Langindex)
         {
             Form form = new Form();
             Label label = new Label();

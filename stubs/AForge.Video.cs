@@ -1,0 +1,156 @@
+// Stand-in for AForge.NET's video library and the sensor's UVC camera (a device; DirectShow is
+// Windows only): only the members that the program calls. The one camera it lists sees the
+// primary screen as the sensor would see the projected picture: black, with the screen scaled
+// into the rectangle x 130-510, y 160-310 of a 640-wide frame (x 450-830 of a 1280-wide one),
+// and pixel (0,479) black and (1,479) white, the mark of an unshifted frame.
+using System;
+using System.Collections.ObjectModel;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.Threading;
+using System.Windows.Forms;
+
+namespace AForge.Video
+{
+    public delegate void NewFrameEventHandler(object sender, NewFrameEventArgs eventArgs);
+
+    public class NewFrameEventArgs : EventArgs
+    {
+        public NewFrameEventArgs(Bitmap frame)
+        {
+            this.Frame = frame;
+        }
+
+        /// <summary>
+        /// The frame, disposed when the handlers return.
+        /// </summary>
+        public Bitmap Frame { get; }
+    }
+}
+
+namespace AForge.Video.DirectShow
+{
+    public static class FilterCategory
+    {
+        public static readonly Guid VideoInputDevice = new Guid("860BB310-5D01-11D0-BD3B-00A0C911CE86");
+    }
+
+    public class FilterInfo
+    {
+        public FilterInfo(string name, string monikerString)
+        {
+            this.Name = name;
+            this.MonikerString = monikerString;
+        }
+
+        public string Name { get; }
+
+        public string MonikerString { get; }
+    }
+
+    /// <summary>
+    /// The devices of a category: here the one stand-in camera.
+    /// </summary>
+    public class FilterInfoCollection : Collection<FilterInfo>
+    {
+        public FilterInfoCollection(Guid category)
+        {
+            if (category == FilterCategory.VideoInputDevice)
+            {
+                this.Add(new FilterInfo("Sensor camera (stand-in)", "stand-in:camera"));
+            }
+        }
+    }
+
+    public class VideoCapabilities
+    {
+        internal VideoCapabilities(int width, int height)
+        {
+            this.FrameSize = new Size(width, height);
+        }
+
+        public Size FrameSize { get; }
+    }
+
+    /// <summary>
+    /// The camera: about 15 frames a second, from a thread of its own, to NewFrame.
+    /// </summary>
+    public class VideoCaptureDevice
+    {
+        private readonly ManualResetEvent stopEvent = new ManualResetEvent(false);
+        private Thread thread;
+
+        public VideoCaptureDevice(string deviceMoniker)
+        {
+            this.VideoCapabilities = new[] { new VideoCapabilities(640, 480), new VideoCapabilities(1280, 480) };
+            this.VideoResolution = this.VideoCapabilities[0];
+        }
+
+        public event NewFrameEventHandler NewFrame;
+
+        public VideoCapabilities[] VideoCapabilities { get; }
+
+        public VideoCapabilities VideoResolution { get; set; }
+
+        public bool IsRunning
+        {
+            get { return this.thread != null && this.thread.IsAlive; }
+        }
+
+        public void Start()
+        {
+            if (this.IsRunning)
+            {
+                return;
+            }
+            this.stopEvent.Reset();
+            this.thread = new Thread(this.Run);
+            this.thread.IsBackground = true;
+            this.thread.Start();
+        }
+
+        public void SignalToStop()
+        {
+            this.stopEvent.Set();
+        }
+
+        public void WaitForStop()
+        {
+            if (this.thread != null)
+            {
+                this.stopEvent.Set();
+                this.thread.Join();
+            }
+        }
+
+        private void Run()
+        {
+            while (!this.stopEvent.WaitOne(66))
+            {
+                using (Bitmap frame = this.See(this.VideoResolution.FrameSize))
+                {
+                    this.NewFrame?.Invoke(this, new NewFrameEventArgs(frame));
+                }
+            }
+        }
+
+        private Bitmap See(Size size)
+        {
+            Bitmap frame = new Bitmap(size.Width, size.Height, PixelFormat.Format24bppRgb);
+            Rectangle screen = Screen.PrimaryScreen.Bounds;
+            using (Bitmap shot = new Bitmap(screen.Width, screen.Height, PixelFormat.Format24bppRgb))
+            using (Graphics graphics = Graphics.FromImage(frame))
+            {
+                using (Graphics shotGraphics = Graphics.FromImage(shot))
+                {
+                    shotGraphics.CopyFromScreen(screen.Location, Point.Empty, screen.Size);
+                }
+                graphics.Clear(Color.Black);
+                graphics.DrawImage(shot, new Rectangle(size.Width / 2 - 190, 160, 380, 150));
+            }
+            frame.SetPixel(0, size.Height - 1, Color.Black);
+            frame.SetPixel(1, size.Height - 1, Color.White);
+            return frame;
+        }
+    }
+}
