@@ -2,11 +2,13 @@
 // Windows only): only the members that the program calls. The one camera it lists sees the
 // primary screen as the sensor would see the projected picture: black, with the screen scaled
 // into the rectangle x 130-510, y 160-310 of a 640-wide frame (x 450-830 of a 1280-wide one),
-// and pixel (0,479) black and (1,479) white, the mark of an unshifted frame.
+// and pixel (0,479) black and (1,479) white, the mark of an unshifted frame. Under X11 it reads
+// the screen through Xlib, since Mono's Graphics.CopyFromScreen takes a tenth of a second a frame.
 using System;
 using System.Collections.ObjectModel;
 using System.Drawing;
 using System.Drawing.Imaging;
+using System.Runtime.InteropServices;
 using System.Threading;
 using System.Windows.Forms;
 
@@ -79,6 +81,7 @@ namespace AForge.Video.DirectShow
     {
         private readonly ManualResetEvent stopEvent = new ManualResetEvent(false);
         private Thread thread;
+        private IntPtr display;
 
         public VideoCaptureDevice(string deviceMoniker)
         {
@@ -123,8 +126,25 @@ namespace AForge.Video.DirectShow
             }
         }
 
+        [DllImport("libX11")]
+        private static extern IntPtr XOpenDisplay(IntPtr name);
+
+        [DllImport("libX11")]
+        private static extern int XCloseDisplay(IntPtr display);
+
+        [DllImport("libX11")]
+        private static extern IntPtr XDefaultRootWindow(IntPtr display);
+
+        [DllImport("libX11")]
+        private static extern IntPtr XGetImage(IntPtr display, IntPtr drawable, int x, int y, uint width, uint height, UIntPtr planes, int format);
+
+        [DllImport("libX11")]
+        private static extern int XDestroyImage(IntPtr image);
+
         private void Run()
         {
+            bool x11 = Environment.OSVersion.Platform == PlatformID.Unix;
+            this.display = x11 ? XOpenDisplay(IntPtr.Zero) : IntPtr.Zero;
             while (!this.stopEvent.WaitOne(66))
             {
                 using (Bitmap frame = this.See(this.VideoResolution.FrameSize))
@@ -132,21 +152,42 @@ namespace AForge.Video.DirectShow
                     this.NewFrame?.Invoke(this, new NewFrameEventArgs(frame));
                 }
             }
+            if (x11)
+            {
+                XCloseDisplay(this.display);
+            }
         }
 
         private Bitmap See(Size size)
         {
             Bitmap frame = new Bitmap(size.Width, size.Height, PixelFormat.Format24bppRgb);
             Rectangle screen = Screen.PrimaryScreen.Bounds;
-            using (Bitmap shot = new Bitmap(screen.Width, screen.Height, PixelFormat.Format24bppRgb))
-            using (Graphics graphics = Graphics.FromImage(frame))
+            IntPtr image = IntPtr.Zero;
+            Bitmap shot;
+            if (this.display != IntPtr.Zero)
             {
+                // An XImage of ZPixmap format (2): its data pointer follows four ints, and its
+                // bytes per line follow five more.
+                image = XGetImage(this.display, XDefaultRootWindow(this.display), screen.X, screen.Y, (uint)screen.Width, (uint)screen.Height, new UIntPtr(uint.MaxValue), 2);
+                shot = new Bitmap(screen.Width, screen.Height, Marshal.ReadInt32(image, 36 + IntPtr.Size), PixelFormat.Format32bppRgb, Marshal.ReadIntPtr(image, 16));
+            }
+            else
+            {
+                shot = new Bitmap(screen.Width, screen.Height, PixelFormat.Format24bppRgb);
                 using (Graphics shotGraphics = Graphics.FromImage(shot))
                 {
                     shotGraphics.CopyFromScreen(screen.Location, Point.Empty, screen.Size);
                 }
+            }
+            using (Graphics graphics = Graphics.FromImage(frame))
+            {
                 graphics.Clear(Color.Black);
                 graphics.DrawImage(shot, new Rectangle(size.Width / 2 - 190, 160, 380, 150));
+            }
+            shot.Dispose();
+            if (image != IntPtr.Zero)
+            {
+                XDestroyImage(image);
             }
             frame.SetPixel(0, size.Height - 1, Color.Black);
             frame.SetPixel(1, size.Height - 1, Color.White);

@@ -50,10 +50,15 @@ namespace AForge.Imaging
                         {
                             for (int wx = System.Math.Max(0, x - half); wx <= System.Math.Min(image.Width - 1, x + half); wx++)
                             {
-                                window[count++] = source[wy * stride + wx * 3 + channel];
+                                byte value = source[wy * stride + wx * 3 + channel];
+                                int place = count++;
+                                for (; place > 0 && window[place - 1] > value; place--)
+                                {
+                                    window[place] = window[place - 1];
+                                }
+                                window[place] = value;
                             }
                         }
-                        System.Array.Sort(window, 0, count);
                         target[y * stride + x * 3 + channel] = window[(int)(rank * (count - 1) + 0.5)];
                     }
                 }
