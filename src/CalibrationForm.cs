@@ -36,6 +36,8 @@ namespace HIDSP15
         protected override void OnShown(EventArgs e)
         {
             base.OnShown(e);
+            // The keys W, S and H go to the active window.
+            this.Activate();
             this.timershow.Start();
         }
 
