@@ -3,7 +3,6 @@ using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using AForge.Video.DirectShow;
-using UsbHid;
 using Xunit;
 
 namespace HIDSP15.Tests
@@ -11,27 +10,8 @@ namespace HIDSP15.Tests
     /// <summary>
     /// One test a job, through the main window as Program opens it.
     /// </summary>
-    public class JobTests : IDisposable
+    public class JobTests : MainWindowTest
     {
-        private readonly MainForm form;
-        private readonly HidDevice sensor;
-
-        public JobTests()
-        {
-            this.form = Ui.Run(() =>
-            {
-                MainForm mainForm = new MainForm();
-                mainForm.Show();
-                return mainForm;
-            });
-            this.sensor = Ui.Get<HidDevice>(this.form, "sensor");
-        }
-
-        public void Dispose()
-        {
-            Ui.Run(() => this.form.Dispose());
-        }
-
         [Fact]
         public void StartOpensTheMainWindow()
         {
