@@ -86,9 +86,11 @@ namespace HIDSP15.Tests
             int[] spots = Calibration.Run(this.form, this.sensor);
             byte[][] reports = this.sensor.Reports;
             int done = Array.FindLastIndex(reports, r => r[0] == 0x07);
-            Assert.True(Array.FindIndex(reports, r => r[0] == 0x05) < done, "mask before the done box closed");
-            Assert.True(Array.FindIndex(reports, r => r[0] == 0x04) < done, "region gain before the done box closed");
-            Assert.True(Array.FindIndex(reports, r => r[0] == 0x0C) < done, "save before the done box closed");
+            // The mask, the region gain and the save came before the done box closed.
+            foreach (byte command in new byte[] { 0x05, 0x04, 0x0C })
+            {
+                Assert.InRange(Array.FindIndex(reports, r => r[0] == command), 0, done - 1);
+            }
             // Mode 0, old distortion: the offset of each sorted spot, and its slot.
             int[,] offsets = { { -10, 12 }, { 0, 10 }, { -1, 1 }, { -10, 10 }, { 0, 0 }, { -10, 10 }, { 0, 0 }, { 0, 0 }, { -10, 0 } };
             Calibration.AssertPoints(reports, spots, offsets);
