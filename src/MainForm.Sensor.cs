@@ -142,7 +142,7 @@ namespace HIDSP15
         {
             if (!this.UVCConnect())
             {
-                UserResetBoxFail("Info.", this.Msg_UVCERROR, this.OKStr, this.CancelStr, false, this.Language);
+                this.UserResetBoxFail("Info.", this.Msg_UVCERROR, this.OKStr, this.CancelStr, false, this.Language);
                 return;
             }
             this.IntoCalibration = true;
