@@ -39,13 +39,10 @@ namespace AForge.Video.DirectShow
 
     public class FilterInfo
     {
-        public FilterInfo(string name, string monikerString)
+        public FilterInfo(string monikerString)
         {
-            this.Name = name;
             this.MonikerString = monikerString;
         }
-
-        public string Name { get; }
 
         public string MonikerString { get; }
     }
@@ -59,7 +56,7 @@ namespace AForge.Video.DirectShow
         {
             if (category == FilterCategory.VideoInputDevice)
             {
-                this.Add(new FilterInfo("Sensor camera (stand-in)", "stand-in:camera"));
+                this.Add(new FilterInfo("stand-in:camera"));
             }
         }
     }
