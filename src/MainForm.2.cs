@@ -18,8 +18,8 @@ namespace HIDSP15
         /// <summary>
         /// Runs one automatic calibration pass: white, dot and blank screens are captured, the
         /// projected area is found, nine dots are located and corrected calibration data is sent.
-        /// The returned value is false on every path shown, so callers learn the outcome from
-        /// RedoCaliflag and the dialogs instead.
+        /// The returned value is true once the calibration data is sent; after a failure,
+        /// RedoCaliflag tells whether the user asked for a new run.
         /// </summary>
         private bool ImageCalibrationProcessA(ref System.Drawing.Point[] _Points)
         {
@@ -109,11 +109,11 @@ namespace HIDSP15
 
                 do
                 {
-                    // Reconnecting repeats until UVCConnect reports success, with no upper limit,
-                    // so an absent camera keeps this loop running.
+                    // Reconnecting repeats until UVCConnect reports success; each failed connect
+                    // counts as an error, so an absent camera ends it at the third error.
                     UVCdisconnect();
                     System.Threading.Thread.Sleep(_WaitTimeProcess);
-                } while (UVCConnect() != true);
+                } while (UVCConnect() != true && ++errorcounter < 3);
                 errorcounter = errorcounter + 1;
             } while (errorcounter < 3);
 
@@ -367,6 +367,7 @@ namespace HIDSP15
                     {
                         _graphicsProcess.DrawPolygon(color2, _GetROI);
                     }
+                    _graphicsProcess.Dispose();
                     ResearchPICGain.Save(Application.StartupPath + "\\" + _SaveFileName + "-Region.PNG");
                 }
 
@@ -385,6 +386,7 @@ namespace HIDSP15
                 // RectCenter fills _listPoint with dot centres found inside _RoadMap and returns
                 // how many it found.
                 int _howmanypoints = RectCenter(ResearchPIC, ref _RoadMap, ref _listPoint);
+                _RoadMap.Dispose();
 
                 // If the help window is present, the calibration form is closed and photo mode
                 // ends before any results are applied.
@@ -678,6 +680,7 @@ namespace HIDSP15
                     // The margin is sent as a byte, so calibrationMargin x 100 must stay between 0
                     // and 255. For example, 0.05 becomes 5.
                     SetDriverLessCalibrationData(9, (byte)(this.calibrationMargin * 100), x, y, true);
+                    result = true;
                     // Saving runs on a separate thread so the form is not held up.
                     Thread thread = new Thread(jobSave);
                     thread.Start();

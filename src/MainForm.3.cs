@@ -22,10 +22,10 @@ namespace HIDSP15
             // 199.9 becomes 199.
             num = (int)Math.Sqrt(Math.Pow((double)(PointArray[0].X - PointArray[2].X), 2.0) + Math.Pow((double)(PointArray[0].Y - PointArray[2].Y), 2.0));
             num2 = (int)Math.Sqrt(Math.Pow((double)(PointArray[6].X - PointArray[4].X), 2.0) + Math.Pow((double)(PointArray[6].Y - PointArray[4].Y), 2.0));
-            // Each pass first fills in whichever entry belongs to step i, then clamps
-            // MaskBuffer[i]. That order matters. Clamping entry i in pass i means a corner written
-            // in an earlier pass is already limited before a later pass copies it. An entry
-            // written in a later pass is limited only when its own index comes round.
+            // Each pass first fills in whichever entry belongs to step i, then clamps that entry.
+            // That order matters: corner 0 is already limited before a later pass copies it. With
+            // type 15, pass i writes entry 0, 6, 1, 7, 2, 4, 3, 5 in turn; otherwise entry i.
+            int[] written = this.SPType == 15 ? new int[] { 0, 6, 1, 7, 2, 4, 3, 5 } : new int[] { 0, 1, 2, 3, 4, 5, 6, 7 };
             for (int i = 0; i < 8; i++)
             {
                 if (this.SPType == 15)
@@ -231,28 +231,28 @@ namespace HIDSP15
                 // run.
                 if (this.SPType == 15)
                 {
-                    if (this.MaskBuffer[i].X > 0x2800)
+                    if (this.MaskBuffer[written[i]].X > 0x2800)
                     {
-                        this.MaskBuffer[i].X = 0x2800;
+                        this.MaskBuffer[written[i]].X = 0x2800;
                     }
                 }
-                else if ((this.SPType == 12) && (this.MaskBuffer[i].X > 0x5000))
+                else if ((this.SPType == 12) && (this.MaskBuffer[written[i]].X > 0x5000))
                 {
-                    this.MaskBuffer[i].X = 0x5000;
+                    this.MaskBuffer[written[i]].X = 0x5000;
                 }
-                if (this.MaskBuffer[i].X < 0)
+                if (this.MaskBuffer[written[i]].X < 0)
                 {
-                    this.MaskBuffer[i].X = 0;
+                    this.MaskBuffer[written[i]].X = 0;
                 }
                 // The Y ceiling is 0x1e00 = 7680 (480 * 16), and it is the same for both types.
                 // Negative results, which come from large offsets near the edge, are floored to 0.
-                if (this.MaskBuffer[i].Y > 0x1e00)
+                if (this.MaskBuffer[written[i]].Y > 0x1e00)
                 {
-                    this.MaskBuffer[i].Y = 0x1e00;
+                    this.MaskBuffer[written[i]].Y = 0x1e00;
                 }
-                if (this.MaskBuffer[i].Y < 0)
+                if (this.MaskBuffer[written[i]].Y < 0)
                 {
-                    this.MaskBuffer[i].Y = 0;
+                    this.MaskBuffer[written[i]].Y = 0;
                 }
             }
         }
@@ -340,7 +340,10 @@ namespace HIDSP15
             form.ControlBox = false;
             form.TopMost = true;
             form.ShowInTaskbar = false;
-            return form.ShowDialog();
+            using (form)
+            {
+                return form.ShowDialog();
+            }
         }
 
         /// <summary>
@@ -417,7 +420,10 @@ namespace HIDSP15
             form.TopMost = true;
             form.Load += new EventHandler(MainForm.form_Load);
             form.ShowInTaskbar = false;
-            return form.ShowDialog();
+            using (form)
+            {
+                return form.ShowDialog();
+            }
         }
 
         /// <summary>
@@ -485,7 +491,10 @@ namespace HIDSP15
             form.TopMost = true;
             form.Load += new EventHandler(MainForm.form_Load);
             form.ShowInTaskbar = false;
-            return form.ShowDialog();
+            using (form)
+            {
+                return form.ShowDialog();
+            }
         }
 
         /// <summary>
@@ -578,7 +587,10 @@ namespace HIDSP15
             form.TopMost = true;
             form.Load += new EventHandler(MainForm.form_Load);
             form.ShowInTaskbar = false;
-            return form.ShowDialog();
+            using (form)
+            {
+                return form.ShowDialog();
+            }
         }
 
         private static void form_Load(object sender, EventArgs e)
@@ -655,7 +667,10 @@ namespace HIDSP15
             form.ControlBox = false;
             form.TopMost = true;
             form.ShowInTaskbar = false;
-            return form.ShowDialog();
+            using (form)
+            {
+                return form.ShowDialog();
+            }
         }
 
         /// <summary>

@@ -142,8 +142,8 @@ namespace HIDSP15
                     CurtainThreshold = (int)((AverageGain) / 81);
 
                     // A zero average is treated as a lost camera. Photo mode is toggled and the
-                    // device reconnected until the connect call succeeds. Each round counts as one
-                    // error.
+                    // device reconnected until the connect call succeeds. Each failed connect and
+                    // each round counts as one error, and the third error ends the reconnecting.
                     if (CurtainThreshold == 0)
                     {
                         do
@@ -155,7 +155,7 @@ namespace HIDSP15
                             disconnectButton_Click(null, null);
                             System.Threading.Thread.Sleep(ShotTime * 2);
 
-                        } while (!UVCConnect());
+                        } while (!UVCConnect() && ++errorcounter < 3);
                         
                         errorcounter++;
                     }
@@ -236,7 +236,7 @@ namespace HIDSP15
                     System.Threading.Thread.Sleep(200);
                     _UVCWhiteBmp = NewFrameTest;
                 }
-                else if (CurtainThreshold > 245 && CurtainThreshold < 254)
+                else if (CurtainThreshold > 245 && CurtainThreshold <= 254)
                 {
                     if (SPType == 15)
                     {
@@ -533,6 +533,7 @@ namespace HIDSP15
                         {
                             myGraphic.DrawPolygon(myPen, points);
                         }
+                        myGraphic.Dispose();
                         ResearchPICGain.Save(Application.StartupPath + "\\" + foldername + "-" + "Region" + ".PNG");
                     }
 
@@ -558,6 +559,7 @@ namespace HIDSP15
 
                     //Center Detect
                     int MaxCount = RectCenter(ResearchPIC, ref graphicPath, ref listPoints);
+                    graphicPath.Dispose();
 
                     // If a window with this title is open, the calibration window is closed and
                     // the main form is minimised before the results are shown.
@@ -879,6 +881,7 @@ namespace HIDSP15
                         // The margin is sent as hundredths in a single byte. For example, 0.05
                         // becomes 5. Margins above 2.55 do not fit in the byte.
                         this.SetDriverLessCalibrationData(9, (byte)(this.calibrationMargin * 100), _WidthBase, _HeightBase, true);
+                        bFunctionOK = true;
                         // Saving runs on its own thread, so the confirmation dialog is not held
                         // up.
                         Thread saveThread = new Thread(jobSave);

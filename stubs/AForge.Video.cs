@@ -4,6 +4,7 @@
 // into the rectangle x 130-510, y 160-310 of a 640-wide frame (x 450-830 of a 1280-wide one),
 // and pixel (0,479) black and (1,479) white, the mark of an unshifted frame. Under X11 it reads
 // the screen through Xlib, since Mono's Graphics.CopyFromScreen takes a tenth of a second a frame.
+// A test's own call can unplug it: then no camera is listed, and one already started sees black.
 using System;
 using System.Collections.ObjectModel;
 using System.Drawing;
@@ -54,7 +55,7 @@ namespace AForge.Video.DirectShow
     {
         public FilterInfoCollection(Guid category)
         {
-            if (category == FilterCategory.VideoInputDevice)
+            if (category == FilterCategory.VideoInputDevice && !VideoCaptureDevice.Unplugged)
             {
                 this.Add(new FilterInfo("stand-in:camera"));
             }
@@ -87,6 +88,8 @@ namespace AForge.Video.DirectShow
         }
 
         public event NewFrameEventHandler NewFrame;
+
+        public static bool Unplugged { get; set; }
 
         public VideoCapabilities[] VideoCapabilities { get; }
 
@@ -179,7 +182,10 @@ namespace AForge.Video.DirectShow
             using (Graphics graphics = Graphics.FromImage(frame))
             {
                 graphics.Clear(Color.Black);
-                graphics.DrawImage(shot, new Rectangle(size.Width / 2 - 190, 160, 380, 150));
+                if (!Unplugged)
+                {
+                    graphics.DrawImage(shot, new Rectangle(size.Width / 2 - 190, 160, 380, 150));
+                }
             }
             shot.Dispose();
             if (image != IntPtr.Zero)

@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Windows.Forms;
+using AForge.Video.DirectShow;
 using Xunit;
 
 namespace HIDSP15.Tests
@@ -26,6 +27,29 @@ namespace HIDSP15.Tests
             Assert.DoesNotContain(this.sensor.Reports, r => r[0] == 0x06);
         }
 
+        [Fact]
+        public void UnpluggedCameraGivesTheCameraErrorBoxAfterThreeTries()
+        {
+            Ui.Post(() => Ui.Get<Button>(this.form, "buttonAutoCalibration").PerformClick());
+            Ui.WaitFor(() => Ui.IsOpen("Auto Calibtation"), 30, "the calibration window");
+            VideoCaptureDevice.Unplugged = true;
+            try
+            {
+                Ui.WaitFor(() => Ui.IsOpen("Info."), 60, "the camera error box");
+            }
+            finally
+            {
+                VideoCaptureDevice.Unplugged = false;
+            }
+            // Photo mode goes off once a try.
+            Assert.Equal(3, this.sensor.Reports.Count(r => r.SequenceEqual(new byte[] { 0x01, 0 })));
+            Assert.Equal(Ui.Get<string>(this.form, "Msg_UVCERROR"), Ui.Run(() => Box().Controls.OfType<Label>().Single().Text));
+            Press(box => box.AcceptButton);
+            Ui.WaitFor(() => this.sensor.Reports.Any(r => r[0] == 0x07), 30, "the end of the calibration");
+            Assert.False(Ui.IsOpen("Auto Calibtation"));
+            Assert.DoesNotContain(this.sensor.Reports, r => r[0] == 0x06);
+        }
+
         [Theory]
         [InlineData(0, true, new[] { -9, 10, -7, 8, 0, 5, -8, 10, -3, 0, -10, 10, -10, -2, -2, 0, -5, 3 })]
         [InlineData(1, false, new[] { 0, 0, 0, 0, -10, 8, -13, 11, 0, 0, -10, 10, -15, 15, 0, 10, -10, 13 })]
@@ -42,7 +66,12 @@ namespace HIDSP15.Tests
 
         private static void Press(Func<Form, IButtonControl> button)
         {
-            Ui.Run(() => button((Form)Control.FromHandle(Win32Api.FindWindow(null, "Info."))).PerformClick());
+            Ui.Run(() => button(Box()).PerformClick());
+        }
+
+        private static Form Box()
+        {
+            return (Form)Control.FromHandle(Win32Api.FindWindow(null, "Info."));
         }
     }
 }

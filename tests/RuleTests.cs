@@ -45,9 +45,9 @@ namespace HIDSP15.Tests
         [Fact]
         public void AutoMaskClampsAtZeroAndAtTheCeilings()
         {
-            // Type 15 clamps slot i in pass i: the first corner, and the slots it leaves.
-            Point[] mask = this.AutoMask(15, 0, 4, Grid(10, 10, 100), new Point(20000, 9000));
-            Assert.Equal(new Point(0, 0), mask[0]);
+            // Type 15 clamps each corner that it writes, and the slots it leaves.
+            Point[] mask = this.AutoMask(15, 0, 4, Grid(10, 10, 300), new Point(20000, 9000));
+            Assert.Equal(new[] { new Point(0, 0), new Point(0x2800, 0), new Point(0x2800, 0x1e00), new Point(0, 0x1e00) }, mask.Take(4));
             Assert.All(mask.Skip(4), p => Assert.Equal(new Point(0x2800, 0x1e00), p));
             mask = this.AutoMask(12, 0, 4, Grid(10, 10, 640), Untouched);
             Assert.Equal(new[] { new Point(0, 0), new Point(0x5000, 0), new Point(0x5000, 0x1e00), new Point(0, 0x1e00) }, mask.Take(4));

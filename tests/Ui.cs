@@ -52,9 +52,14 @@ namespace HIDSP15.Tests
             }
         }
 
+        /// <summary>
+        /// Whether a form of this title is open; fails where the UI thread stays busy a minute.
+        /// </summary>
         public static bool IsOpen(string title)
         {
-            return Run(() => Win32Api.FindWindow(null, title) != IntPtr.Zero);
+            IAsyncResult call = Marshaller.BeginInvoke(new Func<bool>(() => Win32Api.FindWindow(null, title) != IntPtr.Zero));
+            Assert.True(call.AsyncWaitHandle.WaitOne(TimeSpan.FromMinutes(1)), "timed out waiting for the UI thread");
+            return (bool)Marshaller.EndInvoke(call);
         }
 
         public static T Get<T>(object target, string name)
