@@ -82,9 +82,6 @@ namespace HIDSP15
                     }
                 }
 
-                // This bitmap is replaced on the next line by the clone; only the clone is read.
-                _isitWhitebitmap = new Bitmap(10, 10, System.Drawing.Imaging.PixelFormat.Format24bppRgb);
-
                 _isitWhitebitmap = _UVCWhiteBmp.Clone(_readrecs, System.Drawing.Imaging.PixelFormat.Undefined);
 
                 // Indices 1 to 9 in both directions give 9 x 9 = 81 pixels, which is why the sum
@@ -292,7 +289,6 @@ namespace HIDSP15
                 Rectangle[] _recs = _blobcounter.GetObjectsRectangles();
 
                 int _imagesizelimitr = 100;
-                int _foundedrecsmember = 0;
 
                 // Only the first blob larger than 100 in both directions is used, and the loop
                 // ends with break. The region polygon is a fixed table for each camera type and
@@ -355,7 +351,6 @@ namespace HIDSP15
                         }
 
                         _RoadMap.AddPolygon(_GetROI);
-                        _foundedrecsmember++;
                         break;
                     }
                 }

@@ -8,20 +8,17 @@ namespace HIDSP15
 {
     public partial class MainForm : Form
     {
-        // Methods
         private void DoAutoMask(List<Point> PointArray)
         {
             // PointArray must hold at least nine points because index 8 is read below. A shorter
             // list throws ArgumentOutOfRangeException partway through, after some MaskBuffer
             // entries have already been overwritten.
-            int num = 0;
-            int num2 = 0;
             // num is the distance between points 0 and 2, and num2 is the distance between points
             // 6 and 4. The top corners are pushed out by a share of the upper span, and the bottom
             // corners by a share of the lower span. The cast truncates toward zero, so a span of
             // 199.9 becomes 199.
-            num = (int)Math.Sqrt(Math.Pow((double)(PointArray[0].X - PointArray[2].X), 2.0) + Math.Pow((double)(PointArray[0].Y - PointArray[2].Y), 2.0));
-            num2 = (int)Math.Sqrt(Math.Pow((double)(PointArray[6].X - PointArray[4].X), 2.0) + Math.Pow((double)(PointArray[6].Y - PointArray[4].Y), 2.0));
+            int num = (int)Math.Sqrt(Math.Pow(PointArray[0].X - PointArray[2].X, 2.0) + Math.Pow(PointArray[0].Y - PointArray[2].Y, 2.0));
+            int num2 = (int)Math.Sqrt(Math.Pow(PointArray[6].X - PointArray[4].X, 2.0) + Math.Pow(PointArray[6].Y - PointArray[4].Y, 2.0));
             // Each pass first fills in whichever entry belongs to step i, then clamps that entry.
             // That order matters: corner 0 is already limited before a later pass copies it. With
             // type 15, pass i writes entry 0, 6, 1, 7, 2, 4, 3, 5 in turn; otherwise entry i.
@@ -267,7 +264,6 @@ namespace HIDSP15
             Form form = new Form();
             Label label = new Label();
             PictureBox box = new PictureBox();
-            TextBox box2 = new TextBox();
             Button button = new Button();
             Button button2 = new Button();
             FontFamily family = new FontFamily("Arial");
@@ -356,7 +352,6 @@ namespace HIDSP15
             Form form = new Form();
             Label label = new Label();
             PictureBox box = new PictureBox();
-            TextBox box2 = new TextBox();
             Button button = new Button();
             Button button2 = new Button();
             FontFamily family = new FontFamily("Arial");
@@ -435,7 +430,6 @@ namespace HIDSP15
             Form form = new Form();
             Label label = new Label();
             PictureBox box = new PictureBox();
-            TextBox box2 = new TextBox();
             Button button = new Button();
             Button button2 = new Button();
             FontFamily family = new FontFamily("Arial");
@@ -506,7 +500,6 @@ namespace HIDSP15
             Form form = new Form();
             Label label = new Label();
             PictureBox box = new PictureBox();
-            TextBox box2 = new TextBox();
             Button button = new Button();
             Button button2 = new Button();
             FontFamily family = new FontFamily("Arial");
@@ -606,7 +599,6 @@ namespace HIDSP15
             Form form = new Form();
             Label label = new Label();
             PictureBox box = new PictureBox();
-            TextBox box2 = new TextBox();
             Button button = new Button();
             Button button2 = new Button();
             FontFamily family = new FontFamily("Arial");
@@ -707,7 +699,7 @@ namespace HIDSP15
             // The root is truncated. If the count is not a perfect square, for example 10 points
             // giving 3, only the first 9 points after the Y sort are arranged into rows. The rest
             // stay in Y order. An empty list gives 0, and nothing is reordered.
-            int num2 = (int)Math.Sqrt((double)centerPoint.Count);
+            int num2 = (int)Math.Sqrt(centerPoint.Count);
             // flagArr is replaced on every call and is reused as the buffer for one row at a time.
             this.flagArr = new Point[num2];
             for (int i = 1; i <= (centerPoint.Count - 1); i++)

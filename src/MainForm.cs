@@ -56,7 +56,6 @@ namespace HIDSP15
 
 
 
-                    UVCConnected = false;
                     // Reads the green values of the first two pixels on the bottom row (y = 479).
                     // Exactly 0 followed by 255 marks an unshifted frame. Any other pair makes
                     // every later capture get shifted down by two rows.
@@ -124,10 +123,7 @@ namespace HIDSP15
                     }
 
                     //optical to 10x10
-                    Bitmap objFile = new Bitmap(10, 10, PixelFormat.Format24bppRgb);
-                    // The bitmap created on the line above is replaced by this crop, so only the
-                    // cloned region is read.
-                    objFile = _UVCWhiteBmp.Clone(source, PixelFormat.Undefined);
+                    Bitmap objFile = _UVCWhiteBmp.Clone(source, PixelFormat.Undefined);
 
                     // Indices start at 1, so row 0 and column 0 of the window are skipped. That
                     // leaves 9 x 9 = 81 samples, which is why the sum is divided by 81. For
@@ -320,7 +316,7 @@ namespace HIDSP15
 
                 if (this.EnableStretchfilter == true)
                 {
-                    gmclv.ApplyInPlace((Bitmap)_UVCPointBmp);
+                    gmclv.ApplyInPlace(_UVCPointBmp);
                 }
 
 
@@ -367,7 +363,7 @@ namespace HIDSP15
                 {
                     // Reuses the same level settings as the spot-on frame, so both images are
                     // stretched alike before they are subtracted.
-                    gmclv.ApplyInPlace((Bitmap)_UVCnoPointBmp);
+                    gmclv.ApplyInPlace(_UVCnoPointBmp);
                 }
 
 
@@ -449,7 +445,6 @@ namespace HIDSP15
 
 
                     int MinSizeG = 100;
-                    int CheckOKG = 0;
 
                     // Only the first qualifying area is used. It is stored in Active_recs, and the
                     // polygon added is a fixed table chosen by device type and projector mode, not
@@ -518,7 +513,6 @@ namespace HIDSP15
 
 
                             graphicPath.AddPolygon(points);
-                            CheckOKG = CheckOKG + 1;
                             break;
                         }
                     }
@@ -587,7 +581,7 @@ namespace HIDSP15
                     }
 
                     this.StartKiller();
-                    DialogResult Adone = this.UserProcessBoxOK("Anto Info.", ProcessStr, OKStr, CancelStr, false, this.Language, this.EDIGeneric);
+                    this.UserProcessBoxOK("Anto Info.", ProcessStr, OKStr, CancelStr, false, this.Language, this.EDIGeneric);
 
 
 
@@ -893,7 +887,7 @@ namespace HIDSP15
                         }
 
                         this.StartKiller2();
-                        DialogResult result = this.UserResetBoxOK("Anto Info.", AutoFinishStr, OKStr, CancelStr, false, this.Language);
+                        this.UserResetBoxOK("Anto Info.", AutoFinishStr, OKStr, CancelStr, false, this.Language);
 
 
                         this.WindowState = FormWindowState.Normal;
