@@ -33,7 +33,7 @@ namespace HIDSP15
                 return result;
 
             Bitmap _isitWhitebitmap;
-            int PhotoFPGAMaskmode;
+            int _brightnessLevel;
 
             // Each pass shows the white screen and samples a small patch; a zero mean means no
             // usable frame arrived, so the camera is reconnected and the pass repeats.
@@ -98,10 +98,10 @@ namespace HIDSP15
 
                 _brightness = (_brightness / 81.0F);
 
-                PhotoFPGAMaskmode = (int)_brightness;
+                _brightnessLevel = (int)_brightness;
 
                 // Any nonzero brightness counts as a captured frame and ends the retries.
-                if (PhotoFPGAMaskmode != 0)
+                if (_brightnessLevel != 0)
                     break;
 
                 do
@@ -117,7 +117,7 @@ namespace HIDSP15
             // After three blank captures the user is told the camera failed. On OK the calibration
             // state is unwound and the USB link is reset; on Cancel the method carries on with a
             // zero brightness level.
-            if (PhotoFPGAMaskmode == 0)
+            if (_brightnessLevel == 0)
             {
                 errorcounter = 0;
                 Cursor.Show();
@@ -157,7 +157,7 @@ namespace HIDSP15
             // use the new setting.
             int _CurrentMode = 0;
 
-            if (PhotoFPGAMaskmode <= 150)
+            if (_brightnessLevel <= 150)
             {
                 _CurrentMode = 4;
                 MaskPhotoMode((byte)_CurrentMode);
@@ -165,7 +165,7 @@ namespace HIDSP15
                 AfterFrameTest = Paint(NewFrameTest);
                 _UVCWhiteBmp = AfterFrameTest;
             }
-            else if (PhotoFPGAMaskmode > 150 && PhotoFPGAMaskmode <= 190)
+            else if (_brightnessLevel > 150 && _brightnessLevel <= 190)
             {
                 _CurrentMode = 3;
                 MaskPhotoMode((byte)_CurrentMode);
@@ -173,7 +173,7 @@ namespace HIDSP15
                 AfterFrameTest = Paint(NewFrameTest);
                 _UVCWhiteBmp = AfterFrameTest;
             }
-            else if (PhotoFPGAMaskmode > 190 && PhotoFPGAMaskmode <= 245)
+            else if (_brightnessLevel > 190 && _brightnessLevel <= 245)
             {
                 _CurrentMode = 2;
                 MaskPhotoMode((byte)_CurrentMode);
@@ -181,7 +181,7 @@ namespace HIDSP15
                 AfterFrameTest = Paint(NewFrameTest);
                 _UVCWhiteBmp = AfterFrameTest;
             }
-            else if (PhotoFPGAMaskmode > 245 && PhotoFPGAMaskmode <= 255)
+            else if (_brightnessLevel > 245 && _brightnessLevel <= 255)
             {
                 _CurrentMode = 1;
                 MaskPhotoMode((byte)_CurrentMode);
@@ -235,8 +235,8 @@ namespace HIDSP15
             if (OutputResult == true)
             {
                 _UVCWhiteBmp.Save(Application.StartupPath + "\\" + _SaveFileName + "_" + _CurrentMode.ToString() + "-White.PNG");
-                _UVCPointBmp.Save(Application.StartupPath + "\\" + _SaveFileName + "-" + PhotoFPGAMaskmode.ToString() + "-ON.PNG");
-                _UVCnoPointBmp.Save(Application.StartupPath + "\\" + _SaveFileName + "-" + PhotoFPGAMaskmode.ToString() + "-OFF.PNG");
+                _UVCPointBmp.Save(Application.StartupPath + "\\" + _SaveFileName + "-" + _brightnessLevel.ToString() + "-ON.PNG");
+                _UVCnoPointBmp.Save(Application.StartupPath + "\\" + _SaveFileName + "-" + _brightnessLevel.ToString() + "-OFF.PNG");
             }
             ReadyforAuto = false;
 
@@ -262,7 +262,7 @@ namespace HIDSP15
 
             if (_UVCnoPointBmp != null && _UVCPointBmp != null)
             {
-                GraphicsPath _RoadMap = new GraphicsPath();
+                GraphicsPath _roiPath = new GraphicsPath();
                 System.Drawing.Point[] _GetROI = new System.Drawing.Point[4];
                 // The white frame minus the blank frame, with threshold 30, marks the projected
                 // area. Median, erosion and then three dilations remove specks and close gaps
@@ -288,15 +288,15 @@ namespace HIDSP15
                 _blobcounter.ProcessImage(ResearchPICGain);
                 Rectangle[] _recs = _blobcounter.GetObjectsRectangles();
 
-                int _imagesizelimitr = 100;
+                int _minimumSize = 100;
 
                 // Only the first blob larger than 100 in both directions is used, and the loop
                 // ends with break. The region polygon is a fixed table for each camera type and
-                // mode; the blob itself only sets Active_recs. If no blob qualifies, _RoadMap
+                // mode; the blob itself only sets Active_recs. If no blob qualifies, _roiPath
                 // stays empty.
                 foreach (Rectangle _foundrec in _recs)
                 {
-                    if (_foundrec.Width > _imagesizelimitr && _foundrec.Height > _imagesizelimitr)
+                    if (_foundrec.Width > _minimumSize && _foundrec.Height > _minimumSize)
                     {
                         this.Active_recs = _foundrec;
                         if (SPType == 15)
@@ -350,7 +350,7 @@ namespace HIDSP15
                             }
                         }
 
-                        _RoadMap.AddPolygon(_GetROI);
+                        _roiPath.AddPolygon(_GetROI);
                         break;
                     }
                 }
@@ -378,16 +378,16 @@ namespace HIDSP15
                 ResearchPIC = _dilatationResearch.Apply(ResearchPIC);
 
 
-                // RectCenter fills _listPoint with dot centres found inside _RoadMap and returns
+                // RectCenter fills _listPoint with dot centres found inside _roiPath and returns
                 // how many it found.
-                int _howmanypoints = RectCenter(ResearchPIC, ref _RoadMap, ref _listPoint);
-                _RoadMap.Dispose();
+                int _howmanypoints = RectCenter(ResearchPIC, ref _roiPath, ref _listPoint);
+                _roiPath.Dispose();
 
-                // If the help window is present, the calibration form is closed and photo mode
+                // If the calibration window is open, the calibration form is closed and photo mode
                 // ends before any results are applied.
-                IntPtr _helpwindow = Win32Api.FindWindow(null, "Auto Calibtation");
+                IntPtr _calibrationWindow = Win32Api.FindWindow(null, "Auto Calibtation");
 
-                if (_helpwindow != IntPtr.Zero)
+                if (_calibrationWindow != IntPtr.Zero)
                 {
                     this.WindowState = FormWindowState.Minimized;
                     Cursor.Show();

@@ -13,12 +13,12 @@ namespace HIDSP15
             // PointArray must hold at least nine points because index 8 is read below. A shorter
             // list throws ArgumentOutOfRangeException partway through, after some MaskBuffer
             // entries have already been overwritten.
-            // num is the distance between points 0 and 2, and num2 is the distance between points
-            // 6 and 4. The top corners are pushed out by a share of the upper span, and the bottom
-            // corners by a share of the lower span. The cast truncates toward zero, so a span of
-            // 199.9 becomes 199.
-            int num = (int)Math.Sqrt(Math.Pow(PointArray[0].X - PointArray[2].X, 2.0) + Math.Pow(PointArray[0].Y - PointArray[2].Y, 2.0));
-            int num2 = (int)Math.Sqrt(Math.Pow(PointArray[6].X - PointArray[4].X, 2.0) + Math.Pow(PointArray[6].Y - PointArray[4].Y, 2.0));
+            // upperSpan is the distance between points 0 and 2, and lowerSpan is the distance
+            // between points 6 and 4. The top corners are pushed out by a share of the upper span,
+            // and the bottom corners by a share of the lower span. The cast truncates toward zero,
+            // so a span of 199.9 becomes 199.
+            int upperSpan = (int)Math.Sqrt(Math.Pow(PointArray[0].X - PointArray[2].X, 2.0) + Math.Pow(PointArray[0].Y - PointArray[2].Y, 2.0));
+            int lowerSpan = (int)Math.Sqrt(Math.Pow(PointArray[6].X - PointArray[4].X, 2.0) + Math.Pow(PointArray[6].Y - PointArray[4].Y, 2.0));
             // Each pass first fills in whichever entry belongs to step i, then clamps that entry.
             // That order matters: corner 0 is already limited before a later pass copies it. With
             // type 15, pass i writes entry 0, 6, 1, 7, 2, 4, 3, 5 in turn; otherwise entry i.
@@ -38,30 +38,30 @@ namespace HIDSP15
                             {
                                 case 0:
                                     // This is a worked example for corner 0. With PointArray[0] at
-                                    // (100, 80), num at 200 and both ratios at 0.1, the result is
-                                    // ((100 - 20) * 16, (80 - 8) * 16), which gives (1280, 1152).
-                                    // Every result is scaled by 16 (0x10), so the limits below are
-                                    // in the same sixteenth-unit scale.
-                                    this.MaskBuffer[0] = new Point((PointArray[0].X - ((int)(num * this.AutoMaskArrayRatioXD[0]))) * 0x10, (PointArray[0].Y - ((int)(num * this.AutoMaskArrayRatioYD[0]))) * 0x10);
+                                    // (100, 80), upperSpan at 200 and both ratios at 0.1, the
+                                    // result is ((100 - 20) * 16, (80 - 8) * 16), which gives
+                                    // (1280, 1152). Every result is scaled by 16, so the limits
+                                    // below are in the same sixteenth-unit scale.
+                                    this.MaskBuffer[0] = new Point((PointArray[0].X - ((int)(upperSpan * this.AutoMaskArrayRatioXD[0]))) * 16, (PointArray[0].Y - ((int)(upperSpan * this.AutoMaskArrayRatioYD[0]))) * 16);
                                     break;
 
                                 case 2:
                                     // The X offset is added and the Y offset is subtracted, so
                                     // this corner moves right and up.
-                                    this.MaskBuffer[1] = new Point((PointArray[2].X + ((int)(num * this.AutoMaskArrayRatioXD[2]))) * 0x10, (PointArray[2].Y - ((int)(num * this.AutoMaskArrayRatioYD[2]))) * 0x10);
+                                    this.MaskBuffer[1] = new Point((PointArray[2].X + ((int)(upperSpan * this.AutoMaskArrayRatioXD[2]))) * 16, (PointArray[2].Y - ((int)(upperSpan * this.AutoMaskArrayRatioYD[2]))) * 16);
                                     break;
 
                                 case 6:
                                     // The X offset is subtracted and the Y offset is added, so
                                     // this corner moves left and down.
-                                    this.MaskBuffer[3] = new Point((PointArray[6].X - ((int)(num2 * this.AutoMaskArrayRatioXD[6]))) * 0x10, (PointArray[6].Y + ((int)(num2 * this.AutoMaskArrayRatioYD[6]))) * 0x10);
+                                    this.MaskBuffer[3] = new Point((PointArray[6].X - ((int)(lowerSpan * this.AutoMaskArrayRatioXD[6]))) * 16, (PointArray[6].Y + ((int)(lowerSpan * this.AutoMaskArrayRatioYD[6]))) * 16);
                                     break;
 
                                 case 4:
                                     // The point comes from PointArray[8], while the ratios are
                                     // taken from slot 4. The X and Y offsets are added, so this
                                     // corner moves right and down from its point.
-                                    this.MaskBuffer[2] = new Point((PointArray[8].X + ((int)(num2 * this.AutoMaskArrayRatioXD[4]))) * 0x10, (PointArray[8].Y + ((int)(num2 * this.AutoMaskArrayRatioYD[4]))) * 0x10);
+                                    this.MaskBuffer[2] = new Point((PointArray[8].X + ((int)(lowerSpan * this.AutoMaskArrayRatioXD[4]))) * 16, (PointArray[8].Y + ((int)(lowerSpan * this.AutoMaskArrayRatioYD[4]))) * 16);
                                     break;
                             }
                         }
@@ -70,7 +70,7 @@ namespace HIDSP15
                             switch (i)
                             {
                                 case 0:
-                                    this.MaskBuffer[0] = new Point((PointArray[0].X - ((int)(num * this.AutoMaskArrayRatioXD[0]))) * 0x10, (PointArray[0].Y - ((int)(num * this.AutoMaskArrayRatioYD[0]))) * 0x10);
+                                    this.MaskBuffer[0] = new Point((PointArray[0].X - ((int)(upperSpan * this.AutoMaskArrayRatioXD[0]))) * 16, (PointArray[0].Y - ((int)(upperSpan * this.AutoMaskArrayRatioYD[0]))) * 16);
                                     break;
 
                                 case 1:
@@ -82,7 +82,7 @@ namespace HIDSP15
                                     break;
 
                                 case 2:
-                                    this.MaskBuffer[1] = new Point((PointArray[2].X + ((int)(num * this.AutoMaskArrayRatioXD[2]))) * 0x10, (PointArray[2].Y - ((int)(num * this.AutoMaskArrayRatioYD[2]))) * 0x10);
+                                    this.MaskBuffer[1] = new Point((PointArray[2].X + ((int)(upperSpan * this.AutoMaskArrayRatioXD[2]))) * 16, (PointArray[2].Y - ((int)(upperSpan * this.AutoMaskArrayRatioYD[2]))) * 16);
                                     break;
 
                                 case 3:
@@ -94,7 +94,7 @@ namespace HIDSP15
                                     break;
 
                                 case 6:
-                                    this.MaskBuffer[3] = new Point((PointArray[6].X - ((int)(num2 * this.AutoMaskArrayRatioXD[6]))) * 0x10, (PointArray[6].Y + ((int)(num2 * this.AutoMaskArrayRatioYD[6]))) * 0x10);
+                                    this.MaskBuffer[3] = new Point((PointArray[6].X - ((int)(lowerSpan * this.AutoMaskArrayRatioXD[6]))) * 16, (PointArray[6].Y + ((int)(lowerSpan * this.AutoMaskArrayRatioYD[6]))) * 16);
                                     break;
 
                                 case 7:
@@ -102,7 +102,7 @@ namespace HIDSP15
                                     break;
 
                                 case 4:
-                                    this.MaskBuffer[2] = new Point((PointArray[8].X + ((int)(num2 * this.AutoMaskArrayRatioXD[4]))) * 0x10, (PointArray[8].Y + ((int)(num2 * this.AutoMaskArrayRatioYD[4]))) * 0x10);
+                                    this.MaskBuffer[2] = new Point((PointArray[8].X + ((int)(lowerSpan * this.AutoMaskArrayRatioXD[4]))) * 16, (PointArray[8].Y + ((int)(lowerSpan * this.AutoMaskArrayRatioYD[4]))) * 16);
                                     break;
                             }
                         }
@@ -112,19 +112,19 @@ namespace HIDSP15
                         switch (i)
                         {
                             case 0:
-                                this.MaskBuffer[0] = new Point((PointArray[0].X - ((int)(num * this.AutoMaskArrayRatioX[0]))) * 0x10, (PointArray[0].Y - ((int)(num * this.AutoMaskArrayRatioY[0]))) * 0x10);
+                                this.MaskBuffer[0] = new Point((PointArray[0].X - ((int)(upperSpan * this.AutoMaskArrayRatioX[0]))) * 16, (PointArray[0].Y - ((int)(upperSpan * this.AutoMaskArrayRatioY[0]))) * 16);
                                 break;
 
                             case 2:
-                                this.MaskBuffer[1] = new Point((PointArray[2].X + ((int)(num * this.AutoMaskArrayRatioX[2]))) * 0x10, (PointArray[2].Y - ((int)(num * this.AutoMaskArrayRatioY[2]))) * 0x10);
+                                this.MaskBuffer[1] = new Point((PointArray[2].X + ((int)(upperSpan * this.AutoMaskArrayRatioX[2]))) * 16, (PointArray[2].Y - ((int)(upperSpan * this.AutoMaskArrayRatioY[2]))) * 16);
                                 break;
 
                             case 6:
-                                this.MaskBuffer[3] = new Point((PointArray[6].X - ((int)(num2 * this.AutoMaskArrayRatioX[6]))) * 0x10, (PointArray[6].Y + ((int)(num2 * this.AutoMaskArrayRatioY[6]))) * 0x10);
+                                this.MaskBuffer[3] = new Point((PointArray[6].X - ((int)(lowerSpan * this.AutoMaskArrayRatioX[6]))) * 16, (PointArray[6].Y + ((int)(lowerSpan * this.AutoMaskArrayRatioY[6]))) * 16);
                                 break;
 
                             case 4:
-                                this.MaskBuffer[2] = new Point((PointArray[8].X + ((int)(num2 * this.AutoMaskArrayRatioX[4]))) * 0x10, (PointArray[8].Y + ((int)(num2 * this.AutoMaskArrayRatioY[4]))) * 0x10);
+                                this.MaskBuffer[2] = new Point((PointArray[8].X + ((int)(lowerSpan * this.AutoMaskArrayRatioX[4]))) * 16, (PointArray[8].Y + ((int)(lowerSpan * this.AutoMaskArrayRatioY[4]))) * 16);
                                 break;
                         }
                     }
@@ -133,7 +133,7 @@ namespace HIDSP15
                         switch (i)
                         {
                             case 0:
-                                this.MaskBuffer[0] = new Point((PointArray[0].X - ((int)(num * this.AutoMaskArrayRatioX[0]))) * 0x10, (PointArray[0].Y - ((int)(num * this.AutoMaskArrayRatioY[0]))) * 0x10);
+                                this.MaskBuffer[0] = new Point((PointArray[0].X - ((int)(upperSpan * this.AutoMaskArrayRatioX[0]))) * 16, (PointArray[0].Y - ((int)(upperSpan * this.AutoMaskArrayRatioY[0]))) * 16);
                                 break;
 
                             case 1:
@@ -141,7 +141,7 @@ namespace HIDSP15
                                 break;
 
                             case 2:
-                                this.MaskBuffer[1] = new Point((PointArray[2].X + ((int)(num * this.AutoMaskArrayRatioX[2]))) * 0x10, (PointArray[2].Y - ((int)(num * this.AutoMaskArrayRatioY[2]))) * 0x10);
+                                this.MaskBuffer[1] = new Point((PointArray[2].X + ((int)(upperSpan * this.AutoMaskArrayRatioX[2]))) * 16, (PointArray[2].Y - ((int)(upperSpan * this.AutoMaskArrayRatioY[2]))) * 16);
                                 break;
 
                             case 3:
@@ -153,7 +153,7 @@ namespace HIDSP15
                                 break;
 
                             case 6:
-                                this.MaskBuffer[3] = new Point((PointArray[6].X - ((int)(num2 * this.AutoMaskArrayRatioX[6]))) * 0x10, (PointArray[6].Y + ((int)(num2 * this.AutoMaskArrayRatioY[6]))) * 0x10);
+                                this.MaskBuffer[3] = new Point((PointArray[6].X - ((int)(lowerSpan * this.AutoMaskArrayRatioX[6]))) * 16, (PointArray[6].Y + ((int)(lowerSpan * this.AutoMaskArrayRatioY[6]))) * 16);
                                 break;
 
                             case 7:
@@ -161,7 +161,7 @@ namespace HIDSP15
                                 break;
 
                             case 4:
-                                this.MaskBuffer[2] = new Point((PointArray[8].X + ((int)(num2 * this.AutoMaskArrayRatioX[4]))) * 0x10, (PointArray[8].Y + ((int)(num2 * this.AutoMaskArrayRatioY[4]))) * 0x10);
+                                this.MaskBuffer[2] = new Point((PointArray[8].X + ((int)(lowerSpan * this.AutoMaskArrayRatioX[4]))) * 16, (PointArray[8].Y + ((int)(lowerSpan * this.AutoMaskArrayRatioY[4]))) * 16);
                                 break;
                         }
                     }
@@ -181,22 +181,22 @@ namespace HIDSP15
                         switch (i)
                         {
                             case 0:
-                                this.MaskBuffer[0] = new Point((PointArray[0].X - ((int)(num * this.AutoMaskArrayRatioXD[0]))) * 0x10, (PointArray[0].Y - ((int)(num * this.AutoMaskArrayRatioYD[0]))) * 0x10);
+                                this.MaskBuffer[0] = new Point((PointArray[0].X - ((int)(upperSpan * this.AutoMaskArrayRatioXD[0]))) * 16, (PointArray[0].Y - ((int)(upperSpan * this.AutoMaskArrayRatioYD[0]))) * 16);
                                 break;
 
                             // The switch index here is the mask slot. The table index for the
                             // ratio arrays (0, 2, 4, 6) still follows the sixteen-type layout, so
                             // slot 2 reads ratio 4 and slot 3 reads ratio 6.
                             case 1:
-                                this.MaskBuffer[1] = new Point((PointArray[2].X + ((int)(num * this.AutoMaskArrayRatioXD[2]))) * 0x10, (PointArray[2].Y - ((int)(num * this.AutoMaskArrayRatioYD[2]))) * 0x10);
+                                this.MaskBuffer[1] = new Point((PointArray[2].X + ((int)(upperSpan * this.AutoMaskArrayRatioXD[2]))) * 16, (PointArray[2].Y - ((int)(upperSpan * this.AutoMaskArrayRatioYD[2]))) * 16);
                                 break;
 
                             case 2:
-                                this.MaskBuffer[2] = new Point((PointArray[8].X + ((int)(num2 * this.AutoMaskArrayRatioXD[4]))) * 0x10, (PointArray[8].Y + ((int)(num2 * this.AutoMaskArrayRatioYD[4]))) * 0x10);
+                                this.MaskBuffer[2] = new Point((PointArray[8].X + ((int)(lowerSpan * this.AutoMaskArrayRatioXD[4]))) * 16, (PointArray[8].Y + ((int)(lowerSpan * this.AutoMaskArrayRatioYD[4]))) * 16);
                                 break;
 
                             case 3:
-                                this.MaskBuffer[3] = new Point((PointArray[6].X - ((int)(num2 * this.AutoMaskArrayRatioXD[6]))) * 0x10, (PointArray[6].Y + ((int)(num2 * this.AutoMaskArrayRatioYD[6]))) * 0x10);
+                                this.MaskBuffer[3] = new Point((PointArray[6].X - ((int)(lowerSpan * this.AutoMaskArrayRatioXD[6]))) * 16, (PointArray[6].Y + ((int)(lowerSpan * this.AutoMaskArrayRatioYD[6]))) * 16);
                                 break;
                         }
                     }
@@ -205,19 +205,19 @@ namespace HIDSP15
                         switch (i)
                         {
                             case 0:
-                                this.MaskBuffer[0] = new Point((PointArray[0].X - ((int)(num * this.AutoMaskArrayRatioX[0]))) * 0x10, (PointArray[0].Y - ((int)(num * this.AutoMaskArrayRatioY[0]))) * 0x10);
+                                this.MaskBuffer[0] = new Point((PointArray[0].X - ((int)(upperSpan * this.AutoMaskArrayRatioX[0]))) * 16, (PointArray[0].Y - ((int)(upperSpan * this.AutoMaskArrayRatioY[0]))) * 16);
                                 break;
 
                             case 1:
-                                this.MaskBuffer[1] = new Point((PointArray[2].X + ((int)(num * this.AutoMaskArrayRatioX[2]))) * 0x10, (PointArray[2].Y - ((int)(num * this.AutoMaskArrayRatioY[2]))) * 0x10);
+                                this.MaskBuffer[1] = new Point((PointArray[2].X + ((int)(upperSpan * this.AutoMaskArrayRatioX[2]))) * 16, (PointArray[2].Y - ((int)(upperSpan * this.AutoMaskArrayRatioY[2]))) * 16);
                                 break;
 
                             case 2:
-                                this.MaskBuffer[2] = new Point((PointArray[8].X + ((int)(num2 * this.AutoMaskArrayRatioX[4]))) * 0x10, (PointArray[8].Y + ((int)(num2 * this.AutoMaskArrayRatioY[4]))) * 0x10);
+                                this.MaskBuffer[2] = new Point((PointArray[8].X + ((int)(lowerSpan * this.AutoMaskArrayRatioX[4]))) * 16, (PointArray[8].Y + ((int)(lowerSpan * this.AutoMaskArrayRatioY[4]))) * 16);
                                 break;
 
                             case 3:
-                                this.MaskBuffer[3] = new Point((PointArray[6].X - ((int)(num2 * this.AutoMaskArrayRatioX[6]))) * 0x10, (PointArray[6].Y + ((int)(num2 * this.AutoMaskArrayRatioY[6]))) * 0x10);
+                                this.MaskBuffer[3] = new Point((PointArray[6].X - ((int)(lowerSpan * this.AutoMaskArrayRatioX[6]))) * 16, (PointArray[6].Y + ((int)(lowerSpan * this.AutoMaskArrayRatioY[6]))) * 16);
                                 break;
                         }
                     }
@@ -269,7 +269,7 @@ namespace HIDSP15
             FontFamily family = new FontFamily("Arial");
             Font font = new Font(family, 11f);
             string familyName = "Arial";
-            string str3 = "新細明體";
+            string chineseFamilyName = "新細明體";
             form.Text = title;
             label.Text = promptText;
             label.BackColor = Color.Transparent;
@@ -297,9 +297,9 @@ namespace HIDSP15
             }
             else
             {
-                label.Font = new Font(str3, 11f);
-                button.Font = new Font(str3, 11f);
-                button2.Font = new Font(str3, 11f);
+                label.Font = new Font(chineseFamilyName, 11f);
+                button.Font = new Font(chineseFamilyName, 11f);
+                button2.Font = new Font(chineseFamilyName, 11f);
             }
             button.SetBounds(200, 100, 0x48, 30);
             button2.SetBounds(0x121, 100, 0x48, 30);
@@ -357,7 +357,7 @@ namespace HIDSP15
             FontFamily family = new FontFamily("Arial");
             Font font = new Font(family, 11f);
             string familyName = "Arial";
-            string str3 = "新細明體";
+            string chineseFamilyName = "新細明體";
             form.Text = title;
             label.Text = promptText;
             label.BackColor = Color.Transparent;
@@ -389,9 +389,9 @@ namespace HIDSP15
             }
             else
             {
-                label.Font = new Font(str3, 11f);
-                button.Font = new Font(str3, 11f);
-                button2.Font = new Font(str3, 11f);
+                label.Font = new Font(chineseFamilyName, 11f);
+                button.Font = new Font(chineseFamilyName, 11f);
+                button2.Font = new Font(chineseFamilyName, 11f);
             }
             button.SetBounds(200, 100, 0x48, 30);
             button2.SetBounds(0x121, 100, 0x48, 30);
@@ -435,7 +435,7 @@ namespace HIDSP15
             FontFamily family = new FontFamily("Arial");
             Font font = new Font(family, 11f);
             string familyName = "Arial";
-            string str3 = "新細明體";
+            string chineseFamilyName = "新細明體";
             form.Text = title;
             label.Text = promptText;
             label.BackColor = Color.Transparent;
@@ -460,9 +460,9 @@ namespace HIDSP15
             }
             else
             {
-                label.Font = new Font(str3, 11f);
-                button.Font = new Font(str3, 11f);
-                button2.Font = new Font(str3, 11f);
+                label.Font = new Font(chineseFamilyName, 11f);
+                button.Font = new Font(chineseFamilyName, 11f);
+                button2.Font = new Font(chineseFamilyName, 11f);
             }
             button.SetBounds(200, 100, 0x48, 30);
             button2.SetBounds(0x121, 100, 0x48, 30);
@@ -505,7 +505,7 @@ namespace HIDSP15
             FontFamily family = new FontFamily("Arial");
             Font font = new Font(family, 11f);
             string familyName = "Arial";
-            string str3 = "新細明體";
+            string chineseFamilyName = "新細明體";
             form.Text = title;
             label.Text = promptText;
             label.BackColor = Color.Transparent;
@@ -555,9 +555,9 @@ namespace HIDSP15
             }
             else
             {
-                label.Font = new Font(str3, 11f);
-                button.Font = new Font(str3, 11f);
-                button2.Font = new Font(str3, 11f);
+                label.Font = new Font(chineseFamilyName, 11f);
+                button.Font = new Font(chineseFamilyName, 11f);
+                button2.Font = new Font(chineseFamilyName, 11f);
             }
             button.SetBounds(200, 100, 0x48, 30);
             button2.SetBounds(0x121, 100, 0x48, 30);
@@ -604,7 +604,7 @@ namespace HIDSP15
             FontFamily family = new FontFamily("Arial");
             Font font = new Font(family, 11f);
             string familyName = "Arial";
-            string str3 = "新細明體";
+            string chineseFamilyName = "新細明體";
             form.Text = title;
             label.Text = promptText;
             label.BackColor = Color.Transparent;
@@ -629,9 +629,9 @@ namespace HIDSP15
             }
             else
             {
-                label.Font = new Font(str3, 11f);
-                button.Font = new Font(str3, 11f);
-                button2.Font = new Font(str3, 11f);
+                label.Font = new Font(chineseFamilyName, 11f);
+                button.Font = new Font(chineseFamilyName, 11f);
+                button2.Font = new Font(chineseFamilyName, 11f);
             }
             button.SetBounds(200, 100, 0x48, 30);
             button2.SetBounds(0x121, 100, 0x48, 30);
@@ -699,9 +699,10 @@ namespace HIDSP15
             // The root is truncated. If the count is not a perfect square, for example 10 points
             // giving 3, only the first 9 points after the Y sort are arranged into rows. The rest
             // stay in Y order. An empty list gives 0, and nothing is reordered.
-            int num2 = (int)Math.Sqrt(centerPoint.Count);
-            // flagArr is replaced on every call and is reused as the buffer for one row at a time.
-            this.flagArr = new Point[num2];
+            int rowLength = (int)Math.Sqrt(centerPoint.Count);
+            // rowBuffer is replaced on every call and is reused as the buffer for one row at a
+            // time.
+            this.rowBuffer = new Point[rowLength];
             for (int i = 1; i <= (centerPoint.Count - 1); i++)
             {
                 for (int j = 1; j <= (centerPoint.Count - i); j++)
@@ -716,31 +717,31 @@ namespace HIDSP15
                     }
                 }
             }
-            // Row index runs over num2 rows, and each row starts at num2 * index in the Y-sorted
-            // list.
-            while (index < num2)
+            // Row index runs over rowLength rows, and each row starts at rowLength * index in the
+            // Y-sorted list.
+            while (index < rowLength)
             {
-                for (int k = 0; k < this.flagArr.Length; k++)
+                for (int k = 0; k < this.rowBuffer.Length; k++)
                 {
-                    this.flagArr[k] = centerPoint[(num2 * index) + k];
+                    this.rowBuffer[k] = centerPoint[(rowLength * index) + k];
                 }
-                for (int m = 1; m <= (this.flagArr.Length - 1); m++)
+                for (int m = 1; m <= (this.rowBuffer.Length - 1); m++)
                 {
-                    for (int n = 1; n <= (this.flagArr.Length - m); n++)
+                    for (int n = 1; n <= (this.rowBuffer.Length - m); n++)
                     {
-                        if (this.flagArr[n].X < this.flagArr[n - 1].X)
+                        if (this.rowBuffer[n].X < this.rowBuffer[n - 1].X)
                         {
-                            Point point2 = this.flagArr[n];
-                            this.flagArr[n] = this.flagArr[n - 1];
-                            this.flagArr[n - 1] = point2;
+                            Point point2 = this.rowBuffer[n];
+                            this.rowBuffer[n] = this.rowBuffer[n - 1];
+                            this.rowBuffer[n - 1] = point2;
                         }
                     }
                 }
-                for (int num8 = 0; num8 < num2; num8++)
+                for (int column = 0; column < rowLength; column++)
                 {
                     // Writing the sorted row back into the same range keeps the rows in
                     // top-to-bottom order.
-                    centerPoint[(num2 * index) + num8] = this.flagArr[num8];
+                    centerPoint[(rowLength * index) + column] = this.rowBuffer[column];
                 }
                 index++;
             }

@@ -56,10 +56,10 @@ namespace HIDSP15
         private int x;
         private int y;
         private int errorcounter;
-        private bool DynamaicGain;
+        private bool DynamicGain;
         private Rectangle Active_recs;
         private Point[] MaskBuffer = new Point[8];
-        private Point[] flagArr;
+        private Point[] rowBuffer;
         private float[] AutoMaskArrayRatioX = { 0.1f, 0.1f, 0.1f, 0.1f, 0.1f, 0.1f, 0.1f };
         private float[] AutoMaskArrayRatioY = { 0.1f, 0.1f, 0.1f, 0.1f, 0.1f, 0.1f, 0.1f };
         private float[] AutoMaskArrayRatioXD = { 0.1f, 0.1f, 0.1f, 0.1f, 0.1f, 0.1f, 0.1f };
@@ -348,7 +348,7 @@ namespace HIDSP15
 
         private void buttonRegionGain_Click(object sender, EventArgs e)
         {
-            this.SendCommand(CmdRegionGain, new byte[] { (byte)(this.DynamaicGain ? 1 : 0) }, this.Active_recs.X, this.Active_recs.Y, this.Active_recs.Width, this.Active_recs.Height);
+            this.SendCommand(CmdRegionGain, new byte[] { (byte)(this.DynamicGain ? 1 : 0) }, this.Active_recs.X, this.Active_recs.Y, this.Active_recs.Width, this.Active_recs.Height);
         }
 
         private void checkBoxMask_CheckedChanged(object sender, EventArgs e)

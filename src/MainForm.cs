@@ -26,7 +26,7 @@ namespace HIDSP15
         private bool ImageCalibrationProcess(ref Point[] _Points)
         {
             bool bFunctionOK = false;
-            bool UVCConnected = false;
+            bool frameShifted = false;
 
             if (videoDevice.IsRunning && this.ImagePhotoMode(true))
             {
@@ -63,17 +63,17 @@ namespace HIDSP15
                     int pixel_G_1 = _UVCWhiteBmp.GetPixel(1, 479).G;
                     if (pixel_G_0 == 0 && pixel_G_1 == 255)
                     {
-                        UVCConnected = false;
+                        frameShifted = false;
                     }
                     else
                     {
-                        UVCConnected = true;
+                        frameShifted = true;
                     }
 
 
                     if (OutputResult == true)
                     {
-                        if (UVCConnected)
+                        if (frameShifted)
                         {
                             // Builds the shifted copy. Rows 0 to 477 of the capture are drawn at y
                             // = 2, so the top two rows keep the red fill. The spot frames below
@@ -94,7 +94,7 @@ namespace HIDSP15
                         }
                     }
 
-                    float AverageGain = 0;
+                    float greenSum = 0;
                     Rectangle source = new Rectangle(0, 0, 640, 480);
                     // The sampling window depends on the device type and on the projector mode.
                     // Any other device type samples the whole 640x480 frame, but only pixels 1 to
@@ -123,7 +123,7 @@ namespace HIDSP15
                     }
 
                     //optical to 10x10
-                    Bitmap objFile = _UVCWhiteBmp.Clone(source, PixelFormat.Undefined);
+                    Bitmap sample = _UVCWhiteBmp.Clone(source, PixelFormat.Undefined);
 
                     // Indices start at 1, so row 0 and column 0 of the window are skipped. That
                     // leaves 9 x 9 = 81 samples, which is why the sum is divided by 81. For
@@ -132,10 +132,10 @@ namespace HIDSP15
                     {
                         for (x = 1; x < 10; x++)
                         {
-                            AverageGain = AverageGain + objFile.GetPixel(x, y).G;
+                            greenSum = greenSum + sample.GetPixel(x, y).G;
                         }
                     }
-                    CurtainThreshold = (int)((AverageGain) / 81);
+                    CurtainThreshold = (int)((greenSum) / 81);
 
                     // A zero average is treated as a lost camera. Photo mode is toggled and the
                     // device reconnected until the connect call succeeds. Each failed connect and
@@ -295,7 +295,7 @@ namespace HIDSP15
 
                 // Applies the same two-row shift as the white frame, so that all three images line
                 // up for the differences below.
-                if (UVCConnected == true)
+                if (frameShifted == true)
                 {
                     Bitmap bit = new Bitmap(640, 480, PixelFormat.Format24bppRgb);
                     Graphics g = Graphics.FromImage(bit);
@@ -308,15 +308,15 @@ namespace HIDSP15
                 // Linear levels stretch the 30 to 250 input range to full scale. Values at or
                 // below 30 become 0 and values at or above 250 become 255. This is applied only
                 // when the stretch option is on.
-                LevelsLinear gmclv = new LevelsLinear();
+                LevelsLinear levels = new LevelsLinear();
                 // set input
-                gmclv.InRed = new AForge.IntRange(30, 250);
-                gmclv.InGreen = new AForge.IntRange(30, 250);
-                gmclv.InBlue = new AForge.IntRange(30, 250);
+                levels.InRed = new AForge.IntRange(30, 250);
+                levels.InGreen = new AForge.IntRange(30, 250);
+                levels.InBlue = new AForge.IntRange(30, 250);
 
                 if (this.EnableStretchfilter == true)
                 {
-                    gmclv.ApplyInPlace(_UVCPointBmp);
+                    levels.ApplyInPlace(_UVCPointBmp);
                 }
 
 
@@ -349,7 +349,7 @@ namespace HIDSP15
 
                 // Shifts the frame by the same two rows as the spot-on frame, so the difference
                 // image holds no offset between the two.
-                if (UVCConnected == true)
+                if (frameShifted == true)
                 {
                     Bitmap bit = new Bitmap(640, 480, PixelFormat.Format24bppRgb);
                     Graphics g = Graphics.FromImage(bit);
@@ -363,7 +363,7 @@ namespace HIDSP15
                 {
                     // Reuses the same level settings as the spot-on frame, so both images are
                     // stretched alike before they are subtracted.
-                    gmclv.ApplyInPlace(_UVCnoPointBmp);
+                    levels.ApplyInPlace(_UVCnoPointBmp);
                 }
 
 
@@ -373,12 +373,12 @@ namespace HIDSP15
                 DateTime okDate = System.DateTime.Now;
                 // Builds a timestamp name for debug output with no zero padding. For example,
                 // month 1, day 2, 3:04:05 gives "12345".
-                string foldername = okDate.Month.ToString() + okDate.Day.ToString() + okDate.Hour.ToString() + okDate.Minute.ToString() + okDate.Second.ToString();
+                string fileNameStem = okDate.Month.ToString() + okDate.Day.ToString() + okDate.Hour.ToString() + okDate.Minute.ToString() + okDate.Second.ToString();
                 
                 if (OutputResult == true)
                 {
-                    _UVCPointBmp.Save(Application.StartupPath + "\\" + foldername + "-" + CurtainThreshold.ToString() + "-" + "ON" + ".PNG");
-                    _UVCnoPointBmp.Save(Application.StartupPath + "\\" + foldername + "-" + CurtainThreshold.ToString() + "-" + "OFF" + ".PNG");
+                    _UVCPointBmp.Save(Application.StartupPath + "\\" + fileNameStem + "-" + CurtainThreshold.ToString() + "-" + "ON" + ".PNG");
+                    _UVCnoPointBmp.Save(Application.StartupPath + "\\" + fileNameStem + "-" + CurtainThreshold.ToString() + "-" + "OFF" + ".PNG");
                 }
 
                 #endregion
@@ -389,17 +389,17 @@ namespace HIDSP15
                 checkBoxLens.Checked = true;
                 // Notifies a pen application window by its title, if one is open. The second title
                 // is tried only when the first is not found.
-                IntPtr handlerW = Win32Api.FindWindow(null, "LightPenIII");  //EDI
-                if (handlerW != IntPtr.Zero)
+                IntPtr penWindow = Win32Api.FindWindow(null, "LightPenIII");  //EDI
+                if (penWindow != IntPtr.Zero)
                 {
-                    Win32Api.SendMessage(handlerW, 0x8017, IntPtr.Zero, IntPtr.Zero);
+                    Win32Api.SendMessage(penWindow, 0x8017, IntPtr.Zero, IntPtr.Zero);
                 }
                 else
                 {
-                    handlerW = Win32Api.FindWindow(null, "LightPen Plus");
-                    if (handlerW != IntPtr.Zero)
+                    penWindow = Win32Api.FindWindow(null, "LightPen Plus");
+                    if (penWindow != IntPtr.Zero)
                     {
-                        Win32Api.SendMessage(handlerW, 0x8017, IntPtr.Zero, IntPtr.Zero);
+                        Win32Api.SendMessage(penWindow, 0x8017, IntPtr.Zero, IntPtr.Zero);
                     }
                 }
 
@@ -528,7 +528,7 @@ namespace HIDSP15
                             myGraphic.DrawPolygon(myPen, points);
                         }
                         myGraphic.Dispose();
-                        ResearchPICGain.Save(Application.StartupPath + "\\" + foldername + "-" + "Region" + ".PNG");
+                        ResearchPICGain.Save(Application.StartupPath + "\\" + fileNameStem + "-" + "Region" + ".PNG");
                     }
 
                     #endregion
@@ -557,8 +557,8 @@ namespace HIDSP15
 
                     // If a window with this title is open, the calibration window is closed and
                     // the main form is minimised before the results are shown.
-                    IntPtr handler = Win32Api.FindWindow(null, "Auto Calibtation");
-                    if (handler != IntPtr.Zero)
+                    IntPtr calibrationWindow = Win32Api.FindWindow(null, "Auto Calibtation");
+                    if (calibrationWindow != IntPtr.Zero)
                     {
                         this.WindowState = FormWindowState.Minimized;
                         this.disconnectButton_Click(null, null);
@@ -857,12 +857,12 @@ namespace HIDSP15
                         {
                             if (this.SPType == 12)
                             {
-                                this.DynamaicGain = false;
+                                this.DynamicGain = false;
                             }
                             else
                             {
                                 this.SetManualGainTable_New((byte)this.CurtainType, 15);
-                                this.DynamaicGain = true;
+                                this.DynamicGain = true;
                             }
                             this.buttonRegionGain_Click(null, null);
                             System.Threading.Thread.Sleep(CmdTimeout * 3);

@@ -34,7 +34,7 @@ namespace HIDSP15.Tests
         public void RegionGainButtonSendsTheActiveRegion()
         {
             Ui.Set(this.form, "Active_recs", new Rectangle(128, 158, 384, 154));
-            Ui.Set(this.form, "DynamaicGain", true);
+            Ui.Set(this.form, "DynamicGain", true);
             Ui.Run(() => Ui.Get<Button>(this.form, "buttonRegionGain").PerformClick());
             Assert.Equal(Report(0x04, 1, 128, 158, 384, 154), this.sensor.Reports.Last());
         }
