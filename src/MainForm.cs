@@ -135,7 +135,7 @@ namespace HIDSP15
                             greenSum = greenSum + sample.GetPixel(x, y).G;
                         }
                     }
-                    CurtainThreshold = (int)((greenSum) / 81);
+                    CurtainThreshold = (int)(greenSum / 81);
 
                     // A zero average is treated as a lost camera. Photo mode is toggled and the
                     // device reconnected until the connect call succeeds. Each failed connect and
